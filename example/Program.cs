@@ -94,11 +94,11 @@ public static class Host {
 		string[] w = line.Split (' ', 2);
 		int[] n = w [^1].Split (' ').Select (s => int.TryParse (s, out int i) ? i : 0).ToArray ();
 		bool touch = w [0] == "touch" && n.Length == 3;
-		MonoBehaviour script = Engine.Objects.SelectMany (o => o.components).OfType<MonoBehaviour> ()
-			.FirstOrDefault (s => Buttons.Contains (w [^1]) && s.GetType ().GetMethod (w [^1]) != null);
+		MonoBehaviour script = w [0] != "press" || !Buttons.Contains (w [^1]) ? null
+			: Engine.Objects.SelectMany (o => o.components).OfType<MonoBehaviour> ().FirstOrDefault (s => s.GetType ().GetMethod (w [1]) != null);
 		if (w [0] == "type")
 			Find<MenuManager> ()?.Input.text = w [^1];
-		else if (w [0] == "press" && script != null) {
+		else if (script != null) {
 			int loads = Engine.Loads;
 			script.GetType ().GetMethod (w [1]).Invoke (script, null);
 			Engine.Frame ();

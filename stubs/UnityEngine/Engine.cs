@@ -156,23 +156,24 @@ namespace UnityEngine {
 				s.started = true;
 				Call (s, "Start");
 			}
-			var boxes = Objects.Where (o => o.activeSelf && o.GetComponent<BoxCollider2D> () != null).ToArray ();
-			foreach (GameObject o in boxes) {
-				o.transform.position = (Vector2)o.transform.position + (o.GetComponent<Rigidbody2D> ()?.velocity ?? Vector2.zero) * dt;
-			}
+			var boxes = Objects.Where (o => o.activeSelf).Select (o => (box: o.GetComponent<BoxCollider2D> (), body: o.GetComponent<Rigidbody2D> ())).Where (o => o.box != null).ToArray ();
+			foreach (var o in boxes.Where (o => o.body != null))
+				o.box.transform.position = (Vector2)o.box.transform.position + o.body.velocity * dt;
 			// A trigger fires on the first frame two boxes overlap, one of them with a Rigidbody2D.
 			var now = new HashSet<(Component, Component)> ();
-			foreach (GameObject a in boxes) {
-				foreach (GameObject b in boxes.SkipWhile (o => o != a).Skip (1)) {
-					BoxCollider2D ca = a.GetComponent<BoxCollider2D> (), cb = b.GetComponent<BoxCollider2D> ();
+			for (int i = 0; i < boxes.Length; i++) {
+				for (int j = i + 1; j < boxes.Length; j++) {
+					BoxCollider2D a = boxes [i].box, b = boxes [j].box;
 					Vector2 d = (Vector2)a.transform.position + (Vector2)b.transform.position * -1;
-					if ((a.GetComponent<Rigidbody2D> () ?? b.GetComponent<Rigidbody2D> ()) == null
-						|| Math.Abs (d.x) * 2 >= ca.size.x + cb.size.x || Math.Abs (d.y) * 2 >= ca.size.y + cb.size.y || !now.Add ((ca, cb)) || touching.Contains ((ca, cb)))
+					if ((boxes [i].body ?? boxes [j].body) == null || Math.Abs (d.x) * 2 >= a.size.x + b.size.x || Math.Abs (d.y) * 2 >= a.size.y + b.size.y)
 						continue;
-					foreach (MonoBehaviour s in Scripts (a))
-						Call (s, "OnTriggerEnter2D", cb);
-					foreach (MonoBehaviour s in Scripts (b))
-						Call (s, "OnTriggerEnter2D", ca);
+					now.Add ((a, b));
+					if (touching.Contains ((a, b)))
+						continue;
+					foreach (MonoBehaviour s in Scripts (a.gameObject))
+						Call (s, "OnTriggerEnter2D", b);
+					foreach (MonoBehaviour s in Scripts (b.gameObject))
+						Call (s, "OnTriggerEnter2D", a);
 				}
 			}
 			touching = now;
