@@ -133,6 +133,7 @@ public class CameraController : MonoBehaviour {
 
 			EndScreen.SetActive (false);
 			Fuel = 10;
+			FuelImage.sizeDelta = new Vector2 (Fuel * 65, FuelImage.sizeDelta.y);
 
 			// The ship respawns at the origin and every spawned asteroid is re-aimed from the
 			// edge, so the revive does not start inside an asteroid.

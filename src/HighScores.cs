@@ -67,11 +67,11 @@ public class HighScores : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Each line of the pipe response is "name|score|...". Lines are appended to the existing text,
-	/// so downloading twice lists the entries twice.
+	/// Each line of the pipe response is "name|score|...". The list replaces the one shown before.
 	/// </summary>
 	void FormatHighScores(string textStream){
 		string[] entries = textStream.Split (new char[] {'\n'}, System.StringSplitOptions.RemoveEmptyEntries);
+		AllHighScores.text = "";
 
 		for(int i = 0; i < entries.Length; i++){
 			string[] entryInfo = entries[i].Split(new char[] {'|'});

@@ -137,6 +137,7 @@ public class GameTests : IDisposable {
 		Die ();
 		Assert.Contains ("screen: shows | HIGHSCORE: 2 | new best: shows | board: OTHR : 7; ABCD : 2 |", Play ("press DisplayHighScores", "wait 1"));
 		Assert.Contains ("Upload Success", output.ToString ());
+		Assert.Contains ("board: OTHR : 7; ABCD : 2 |", Play ("press DisplayHighScores", "wait 1"));
 		output.GetStringBuilder ().Clear ();
 		new WWW (Board + "delete/ABCD");
 		Play ("press Restart", "wait 130");
@@ -154,10 +155,11 @@ public class GameTests : IDisposable {
 
 	[Fact]
 	public void FinishedAdRevivesTheShipAndAFailedOneDoesNot(){
-		Die ();
+		Play ("press StartGame", "touch 1080 960 5", "wait 125");
+		Crash ();
 		Advertisement.NextResult = ShowResult.Failed;
 		Assert.Matches ("ship gone.*end screen: shows.*ad button: on", Play ("wait 600", "press PlayAd"));
-		Assert.Matches (@"ship at \(0.0, 0.0\) heading 0 \| asteroids out: 1 .*end screen: hidden", Play ("press PlayAd"));
+		Assert.Matches (@"bar: 650 \| ship at \(0.0, 0.0\) heading 0 \| asteroids out: 1 .*end screen: hidden", Play ("press PlayAd"));
 		Assert.InRange (Math.Abs (Spawned [0].transform.position.x), 5.4, 5.5);
 		Assert.Contains ("bar: 647.4", Play ("touch 540 0 1"));
 		Ship.position = new Vector3 (0, 50, 0);
